@@ -23,11 +23,12 @@ namespace ArmouryCrateKeyControl
             if (IsFindACUWP())
             {
                 Application.Current.Shutdown();
+                return;
             }
             
             // The first run writes a per-user GPU preference for this executable, then starts a
             // new copy and quits, so the setting is already in place when the new process starts.
-            var DX = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\DirectX\UserGpuPreferences");
+            using var DX = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\DirectX\UserGpuPreferences");
             var obj = System.Diagnostics.Process.GetCurrentProcess();
             if (DX.GetValue(obj.MainModule.FileName) == null)
             {
