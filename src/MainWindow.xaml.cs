@@ -29,11 +29,11 @@ namespace ArmouryCrateKeyControl
             // The first run writes a per-user GPU preference for this executable, then starts a
             // new copy and quits, so the setting is already in place when the new process starts.
             using var DX = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\DirectX\UserGpuPreferences");
-            var obj = System.Diagnostics.Process.GetCurrentProcess();
-            if (DX.GetValue(obj.MainModule.FileName) == null)
+            var process = System.Diagnostics.Process.GetCurrentProcess();
+            if (DX.GetValue(process.MainModule.FileName) == null)
             {
-                DX.SetValue(obj.MainModule.FileName, "GpuPreference=1;");
-                System.Diagnostics.Process.Start(obj.MainModule.FileName);
+                DX.SetValue(process.MainModule.FileName, "GpuPreference=1;");
+                System.Diagnostics.Process.Start(process.MainModule.FileName);
                 Application.Current.Shutdown();
             }
 
