@@ -45,8 +45,8 @@ namespace ArmouryCrateKeyControl
         {
             base.OnSourceInitialized(e);
 
-            var handler = PresentationSource.FromVisual(this) as HwndSource;
-            handler.AddHook(WndProc);
+            var source = PresentationSource.FromVisual(this) as HwndSource;
+            source.AddHook(WndProc);
 
             // The window stays hidden; it exists only so that it has a handle to receive messages.
             this.Visibility = Visibility.Hidden;
