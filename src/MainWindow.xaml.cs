@@ -89,7 +89,7 @@ namespace ArmouryCrateKeyControl
         // Return True only when AC UWP is exist
         bool IsFindACUWP()
         {
-            var IsFindACUWP = false;
+            var found = false;
             var PackManager = new PackageManager();
             // Only packages installed for the current user are checked.
             var packages = PackManager.FindPackagesForUser(WindowsIdentity.GetCurrent().User.ToString());
@@ -97,10 +97,10 @@ namespace ArmouryCrateKeyControl
             {
                 if (p.Id.FullName.Contains("B9ECED6F.ArmouryCrate_") || p.Id.FullName.Contains("B9ECED6F.ArmouryCrateSE_"))
                 {
-                    IsFindACUWP = true;
+                    found = true;
                 }
             }
-            return IsFindACUWP;
+            return found;
         }
     }
 }
